@@ -31,7 +31,7 @@ public partial class Activities : ContentPage
         var request = new HttpRequestMessage
         {
             Method = HttpMethod.Post,
-            RequestUri = new Uri("https://api.wallet.example/api/mobile/get-wallet"),
+            RequestUri = new Uri(ApiAddress.Of("https://api.wallet.example/api/mobile/get-wallet")),
             Headers =
     {
         { "Authorization", "Bearer YOUR_API_TOKEN" },
@@ -72,7 +72,7 @@ public partial class Activities : ContentPage
         var request = new HttpRequestMessage
         {
             Method = HttpMethod.Post,
-            RequestUri = new Uri("https://api.wallet.example/api/sp/account_activities"),
+            RequestUri = new Uri(ApiAddress.Of("https://api.wallet.example/api/sp/account_activities")),
             Headers =
                         {
                             { "Authorization", "Bearer YOUR_API_TOKEN" },
@@ -114,12 +114,4 @@ public partial class Activities : ContentPage
         }
     }
 
-}
-
-public class SalesTransaction
-{
-    public string ReferenceNo { get; set; }
-    public string TransactionType { get; set; }
-    public string Amount { get; set; }
-    public string TransactionDate { get; set; }
 }

@@ -1,10 +1,13 @@
 using System.Linq;
 using Microsoft.Maui.Controls;
+using TORTADEX.Platforms.Android;
 
 namespace TORTADEX
 {
     public partial class App : Application
     {
+        public static INavigation? Navigation { get; private set; }
+
         public App()
         {
             // Resources merged in App.xaml must load before any page is built, so this call stays
@@ -14,6 +17,11 @@ namespace TORTADEX
             // Wrapping in a NavigationPage is what lets pages call Navigation.PushAsync; AppShell
             // is not used as the root here.
             MainPage = new NavigationPage(new MainPage());
+
+            // Exposed statically so code without a page reference can still push and pop pages.
+            Navigation = MainPage.Navigation;
+
+            Task.Run(async () => await ConnectionManager.TryConnectWs());
         }
 
         protected override void OnResume()

@@ -42,7 +42,7 @@ public partial class CompleteRegistration : ContentPage
        // throws here.
        var email = (JObject)JsonConvert.DeserializeObject(await  SecureStorage.GetAsync("otpKey"));
        // Drops the first character and keeps the next ten, e.g. 09123456789 becomes 9123456789.
-       var forRegistration = new Tuple<dynamic,string,string>(email["email"],firstName.Text + " " + lastName.Text, mobileNumber.Text.Substring(1,10));
+       var forRegistration = new { email = email["email"], accountName = firstName.Text + " " + lastName.Text, accountNumber = mobileNumber.Text.Substring(1,10) };
 
      
         await SecureStorage.SetAsync("registrationData", JsonConvert.SerializeObject(forRegistration));

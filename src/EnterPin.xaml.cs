@@ -90,7 +90,7 @@ public partial class EnterPin : ContentPage
 			var request = new HttpRequestMessage
 			{
 				Method = HttpMethod.Post,
-				RequestUri = new Uri("https://wallet-api.example/api/mobile/sign-in"),
+				RequestUri = new Uri(ApiAddress.Of("https://wallet-api.example/api/mobile/sign-in")),
 				Headers =
 				{
 					{ "Authorization", "Bearer <API_TOKEN>" },

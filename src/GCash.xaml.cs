@@ -49,7 +49,7 @@ public partial class GCash : ContentPage
         var request = new HttpRequestMessage
         {
             Method = HttpMethod.Post,
-            RequestUri = new Uri("https://remit.api.example/cash-in"),
+            RequestUri = new Uri(ApiAddress.Of("https://remit.api.example/cash-in")),
             Headers =
             {
                 { "Authorization", "Bearer YOUR_API_TOKEN" },
@@ -78,7 +78,7 @@ public partial class GCash : ContentPage
                 var request1 = new HttpRequestMessage
                 {
                     Method = HttpMethod.Post,
-                    RequestUri = new Uri("https://remit.api.example/get-status/" + _response["referenceNo"].ToString()),
+                    RequestUri = new Uri(ApiAddress.Of("https://remit.api.example/get-status/" + _response["referenceNo"].ToString())),
                     Headers =
                     {
                         { "Authorization", "Bearer YOUR_API_TOKEN" },

@@ -32,7 +32,7 @@ public partial class MainMenu : ContentPage
         HttpRequestMessage request = new HttpRequestMessage
         {
             Method = HttpMethod.Post,
-            RequestUri = new Uri("https://wallet-api.example/api/mobile/get-wallet"),
+            RequestUri = new Uri(ApiAddress.Of("https://wallet-api.example/api/mobile/get-wallet")),
             Headers = { { "Authorization", $"Bearer YOUR_API_TOKEN" } },
             Content = new FormUrlEncodedContent(new Dictionary<string, string>
             {

@@ -146,14 +146,12 @@ public partial class NominatePin : ContentPage
                 // "639171234567". If the number is absent, the result is just "63".
                 var accountNumber = "63" + response["accountNumber"]?.ToString();
 
-                var pin = nominatedPin;
-
                 var credentials = new
                 {
                     emailAddress = emailAddress,
                     accountName = accountName,
                     accountNumber = accountNumber,
-                    pin = pin
+                    pin = nominatedPin
 
                 };
 
@@ -164,7 +162,7 @@ public partial class NominatePin : ContentPage
                 var request = new HttpRequestMessage
                 {
                     Method = HttpMethod.Post,
-                    RequestUri = new Uri("https://api.remittance.example/api/mobile/complete-registration"),
+                    RequestUri = new Uri(ApiAddress.Of("https://api.remittance.example/api/mobile/complete-registration")),
                     Headers =
                     {
                         { "Authorization", "Bearer <API_TOKEN>" }

@@ -30,7 +30,7 @@ public partial class Register : ContentPage
         var request = new HttpRequestMessage
         {
             Method = HttpMethod.Post,
-            RequestUri = new Uri("https://app.example/api/mobile/register"),
+            RequestUri = new Uri(ApiAddress.Of("https://app.example/api/mobile/register")),
             Headers =
         {
             { "Authorization", "Bearer YOUR_API_TOKEN" },

@@ -28,7 +28,7 @@ public partial class SendToPDL : ContentPage
         var request = new HttpRequestMessage
         {
             Method = HttpMethod.Post,
-            RequestUri = new Uri("https://padala.remit.example/api/mobile/get-wallet"),
+            RequestUri = new Uri(ApiAddress.Of("https://padala.remit.example/api/mobile/get-wallet")),
             Headers =
         {
             { "Authorization", "Bearer YOUR_API_TOKEN" }
@@ -94,7 +94,7 @@ public partial class SendToPDL : ContentPage
             var request = new HttpRequestMessage
             {
                 Method = HttpMethod.Post,
-                RequestUri = new Uri("https://padala.remit.example/padala"),
+                RequestUri = new Uri(ApiAddress.Of("https://padala.remit.example/padala")),
                 Headers =
         {
             { "Authorization", "Bearer YOUR_API_TOKEN" }

@@ -62,7 +62,7 @@ public partial class SignIn : ContentPage
                     var request = new HttpRequestMessage
                     {
                         Method = HttpMethod.Post,
-                        RequestUri = new Uri("https://remit.example/api/mobile/verify-account"),
+                        RequestUri = new Uri(ApiAddress.Of("https://remit.example/api/mobile/verify-account")),
                         Headers =
                     {
                         { "Authorization", "Bearer <API_TOKEN>" },

@@ -48,7 +48,7 @@ public partial class VerifyOTP : ContentPage
 
         {
             Method = HttpMethod.Post,
-            RequestUri = new Uri("https://api.otpservice.example/api/otp/verify"),
+            RequestUri = new Uri(ApiAddress.Of("https://api.otpservice.example/api/otp/verify")),
             Headers =
             {
                 { "Authorization", "Bearer YOUR_API_TOKEN"}
