@@ -27,7 +27,6 @@ loop.Send(_ =>
 	screen.Window.ToHandler(context);
 	screen.Window.Page.ToHandler(context);
 	((IWindow)screen.Window).Created();
-	((IWindow)screen.Window).Activated();
 }, null);
 screen.WaitAndShow(loop);
 
@@ -108,23 +107,7 @@ class HostDispatcher(UiLoop loop) : IDispatcher
 	public bool IsDispatchRequired => !loop.OnThread;
 	public bool Dispatch(Action action) { loop.Post(_ => action(), null); return true; }
 	public bool DispatchDelayed(TimeSpan delay, Action action) { loop.PostDelayed(delay, action); return true; }
-	public IDispatcherTimer CreateTimer() => new HostTimer(loop);
-}
-
-class HostTimer(UiLoop loop) : IDispatcherTimer
-{
-	public TimeSpan Interval { get; set; }
-	public bool IsRepeating { get; set; } = true;
-	public bool IsRunning { get; private set; }
-	public event EventHandler Tick;
-	public void Start() { if (!IsRunning) { IsRunning = true; Next(); } }
-	public void Stop() => IsRunning = false;
-	void Next() => loop.PostDelayed(Interval, () =>
-	{
-		if (!IsRunning) return;
-		Tick?.Invoke(this, EventArgs.Empty);
-		if (IsRepeating && IsRunning) Next(); else IsRunning = false;
-	});
+	public IDispatcherTimer CreateTimer() => throw new NotSupportedException("no job uses a dispatcher timer");
 }
 
 /// <summary>The app's services, with this host's handlers and its alert dialog.</summary>
