@@ -14,6 +14,7 @@ sealed class Phone : IDisposable
 
 	public Phone(string storage)
 	{
+		Storage = storage;
 		var host = AppContext.BaseDirectory.Replace(Path.Combine("tests", "TORTADEX.Tests"), Path.Combine("stubs", "AndroidHost"));
 		var start = new ProcessStartInfo("dotnet", Path.Combine(host, "AndroidHost.dll"))
 		{
@@ -31,6 +32,9 @@ sealed class Phone : IDisposable
 		}) { IsBackground = true }.Start();
 		Screen = Wait();
 	}
+
+	/// <summary>The file where the phone keeps SecureStorage; a new Phone on it is the app restarted.</summary>
+	public string Storage { get; }
 
 	/// <summary>A new phone: nothing stored yet.</summary>
 	public static Phone New() => new(Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".json"));

@@ -4,11 +4,16 @@ public class RegistrationTests
 {
 	static void ToVerifyOtp(Phone phone, string email) => phone.Do("tap Register", $"type emailAddress {email}", "tap verifyAccount");
 
-	static void ToNominatePin(Phone phone, string mobile)
+	static void ToCompleteRegistration(Phone phone)
 	{
 		var email = WalletService.NewEmail();
 		ToVerifyOtp(phone, email);
 		phone.Do($"type otp {WalletService.Otp(email)}", "tap verifyAccount");
+	}
+
+	static void ToNominatePin(Phone phone, string mobile)
+	{
+		ToCompleteRegistration(phone);
 		phone.Do("type firstName Juan", "type lastName Cruz", $"type mobileNumber {mobile}", "tap verifyAccount");
 		Assert.Equal("NominatePin", phone.Page);
 	}
@@ -52,10 +57,8 @@ public class RegistrationTests
 	[Fact]
 	public void CompleteRegistration_needs_both_names_and_a_whole_mobile_number()
 	{
-		var email = WalletService.NewEmail();
 		using var phone = Phone.New();
-		ToVerifyOtp(phone, email);
-		phone.Do($"type otp {WalletService.Otp(email)}", "tap verifyAccount");
+		ToCompleteRegistration(phone);
 
 		phone.Do("type lastName Cruz", $"type mobileNumber {WalletService.NewMobile()}", "tap verifyAccount");
 		Assert.Equal("CompleteRegistration", phone.Page);

@@ -6,10 +6,11 @@ public class StartTests
 	public void Opens_the_welcome_page_and_the_socket_then_PIN_entry_once_an_account_is_stored()
 	{
 		var mobile = WalletService.Account();
-		var storage = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".json");
 		var sockets = WalletService.Console.Split("socket connected").Length;
-		using (var phone = new Phone(storage))
+		string storage;
+		using (var phone = Phone.New())
 		{
+			storage = phone.Storage;
 			Assert.Equal("MainPage", phone.Page);
 			Assert.Contains("button Register: Register", phone.Screen);
 			Assert.Contains("button SignIn: Sign-In", phone.Screen);

@@ -7,17 +7,13 @@ public class WalletTests
 	[Fact]
 	public void MainMenu_shows_the_balance_and_logs_out_to_PIN_entry()
 	{
-		var storage = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".json");
-		var mobile = WalletService.Account(cashIns: [1234.5m]);
-		using var phone = new Phone(storage);
-		phone.Do("tap SignIn", $"type mobileNumber {mobile}", "tap verifyAccount");
-		phone.Keypad("123456");
+		using var phone = Phone.SignedIn(WalletService.Account(cashIns: [1234.5m]));
 		Assert.Contains("label walletBalance: 1234.50", phone.Screen);
 
 		phone.Do("tap logout");
 		Assert.Equal("EnterPin", phone.Page);
-		Assert.DoesNotContain("walletData", File.ReadAllText(storage));
-		Assert.Contains("accountNo", File.ReadAllText(storage));
+		Assert.DoesNotContain("walletData", File.ReadAllText(phone.Storage));
+		Assert.Contains("accountNo", File.ReadAllText(phone.Storage));
 	}
 
 	[Fact]
