@@ -6,6 +6,7 @@ using System.Collections.Concurrent;
 using System.Reflection;
 using System.Text.Json;
 using Microsoft.Maui;
+using Microsoft.Maui.Animations;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Controls.Internals;
 using Microsoft.Maui.Handlers;
@@ -22,7 +23,7 @@ var screen = new Screen();
 loop.Send(_ =>
 {
 	var mauiApp = TORTADEX.MauiProgram.CreateMauiApp();
-	var context = new MauiContext(new HostServices(mauiApp.Services));
+	var context = new MauiContext(new HostServices(mauiApp.Services, loop));
 	screen.Window = (Window)mauiApp.Services.GetRequiredService<IApplication>().CreateWindow(null);
 	screen.Window.ToHandler(context);
 	screen.Window.Page.ToHandler(context);
@@ -110,18 +111,44 @@ class HostDispatcher(UiLoop loop) : IDispatcher
 	public IDispatcherTimer CreateTimer() => throw new NotSupportedException("no job uses a dispatcher timer");
 }
 
-/// <summary>The app's services, with this host's handlers and its alert dialog.</summary>
-class HostServices(IServiceProvider services) : IServiceProvider, IKeyedServiceProvider
+/// <summary>Fires animation frames on the UI thread, as the phone's display does.</summary>
+class UiTicker(UiLoop loop) : ITicker
+{
+	bool frameDue;
+	public bool IsRunning { get; private set; }
+	public bool SystemEnabled => true;
+	public int MaxFps { get; set; } = 60;
+	public Action Fire { get; set; }
+	public void Start() { IsRunning = true; NextFrame(); }
+	public void Stop() => IsRunning = false;
+
+	void NextFrame()
+	{
+		if (frameDue || !IsRunning) return;
+		frameDue = true;
+		loop.PostDelayed(TimeSpan.FromMilliseconds(1000.0 / MaxFps), () =>
+		{
+			frameDue = false;
+			if (IsRunning) Fire?.Invoke();
+			NextFrame();
+		});
+	}
+}
+
+/// <summary>The app's services, with this host's handlers, animation frames and alert dialog.</summary>
+class HostServices(IServiceProvider services, UiLoop loop) : IServiceProvider, IKeyedServiceProvider
 {
 	const string DisplayAlert = "Microsoft.Maui.Controls.DisplayAlert";
 	readonly HandlersFactory handlers = new();
+	readonly AnimationManager animations = new(new UiTicker(loop));
 	readonly Func<Page, AlertArguments, Task<bool>> alert = (page, alert) =>
 	{
 		Console.WriteLine($"alert {alert.Title}: {alert.Message} [{alert.Accept ?? alert.Cancel}]");
 		return Task.FromResult(alert.Accept != null);
 	};
 
-	public object GetService(Type type) => type == typeof(IMauiHandlersFactory) ? handlers : services.GetService(type);
+	public object GetService(Type type) =>
+		type == typeof(IMauiHandlersFactory) ? handlers : type == typeof(IAnimationManager) ? animations : services.GetService(type);
 	public object GetKeyedService(Type type, object key) =>
 		DisplayAlert.Equals(key) ? alert : ((IKeyedServiceProvider)services).GetKeyedService(type, key);
 	public object GetRequiredKeyedService(Type type, object key) =>
