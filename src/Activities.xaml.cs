@@ -27,7 +27,7 @@ public partial class Activities : ContentPage
     {
         walletBalance.Text = "...";
 
-        var client = new HttpClient();
+        using var client = new HttpClient();
         var request = new HttpRequestMessage
         {
             Method = HttpMethod.Post,
@@ -60,15 +60,22 @@ public partial class Activities : ContentPage
         walletBalance.Text = decimal.Parse(walletData["wallet"].ToString()).ToString("N2");
         // RefreshData reads walletData["accountUuid"], so walletData must be loaded from
         // SecureStorage first; if it is still null this call throws.
-        await RefreshData();
-        await loadActivities();
+        try
+        {
+            await RefreshData();
+            await loadActivities();
+        }
+        catch (Exception ex)
+        {
+            await DisplayAlert("Error", ex.Message, "Okay");
+        }
     }
 
     System.Collections.ObjectModel.ObservableCollection<SalesTransaction> _salesTransactions = new System.Collections.ObjectModel.ObservableCollection<SalesTransaction>();
 
     private async Task loadActivities()
     {
-        var client = new HttpClient();
+        using var client = new HttpClient();
         var request = new HttpRequestMessage
         {
             Method = HttpMethod.Post,
@@ -85,6 +92,7 @@ public partial class Activities : ContentPage
 
         using (var _response = await client.SendAsync(request))
         {
+            _response.EnsureSuccessStatusCode();
             var _body = await _response.Content.ReadAsStringAsync();
             JArray result = (JArray)JsonConvert.DeserializeObject(_body);
 

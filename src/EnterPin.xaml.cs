@@ -85,7 +85,7 @@ public partial class EnterPin : ContentPage
             // below pops it, so a new exit path must also call PopModalAsync.
             await Navigation.PushModalAsync(new TORTADEX.WaitDialog());
 
-            HttpClient httpClient = new HttpClient();
+            using HttpClient httpClient = new HttpClient();
 
 			var request = new HttpRequestMessage
 			{
@@ -102,31 +102,40 @@ public partial class EnterPin : ContentPage
 				}),
 			};
 
-			using (var response = await httpClient.SendAsync(request))
+			try
 			{
-				if(response.StatusCode == System.Net.HttpStatusCode.OK)
+				using (var response = await httpClient.SendAsync(request))
 				{
-					var body = await response.Content.ReadAsStringAsync();
-                    JObject d = (JObject)JsonConvert.DeserializeObject(body);
+					if(response.StatusCode == System.Net.HttpStatusCode.OK)
+					{
+						var body = await response.Content.ReadAsStringAsync();
+                        JObject d = (JObject)JsonConvert.DeserializeObject(body);
 
-                    // The raw response body is stored unchanged, so readers of "walletData" depend
-                    // on the server's exact JSON shape.
-                    await SecureStorage.SetAsync("walletData", body);
+                        // The raw response body is stored unchanged, so readers of "walletData" depend
+                        // on the server's exact JSON shape.
+                        await SecureStorage.SetAsync("walletData", body);
 
-					await Navigation.PopModalAsync();
+						await Navigation.PopModalAsync();
 
-					await Navigation.PushAsync(new TORTADEX.MainMenu());
-                }
-				else
-				{
-                    await DisplayAlert("Error", "Invalid PIN", "Okay");
+						await Navigation.PushAsync(new TORTADEX.MainMenu());
+                    }
+					else
+					{
+                        await DisplayAlert("Error", "Invalid PIN", "Okay");
 
-					// Clearing before the modal closes means the next attempt starts from an empty
-					// PIN rather than re-sending the rejected one.
-					clearPin();
+						// Clearing before the modal closes means the next attempt starts from an empty
+						// PIN rather than re-sending the rejected one.
+						clearPin();
 
-                    await Navigation.PopModalAsync();
-                }
+                        await Navigation.PopModalAsync();
+                    }
+				}
+			}
+			catch (Exception ex)
+			{
+				await DisplayAlert("Error", ex.Message, "Okay");
+				clearPin();
+				await Navigation.PopModalAsync();
 			}
         }
 	}

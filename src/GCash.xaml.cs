@@ -39,13 +39,13 @@ public partial class GCash : ContentPage
             await ShakeFram(amountFrame);
             return;
         }
-        // Input and submit stay disabled after this point; this method never turns them back on.
+        // Input and submit stay disabled from here; only a failed or unpaid cash-in turns them back on.
         Amount.IsEnabled = false;
         submit.IsEnabled = false;
         await Navigation.PushModalAsync(new WaitDialog());
 
 
-        var client = new HttpClient();
+        using var client = new HttpClient();
         var request = new HttpRequestMessage
         {
             Method = HttpMethod.Post,
@@ -60,51 +60,64 @@ public partial class GCash : ContentPage
                     { "amount", Amount.Text }
                 })
         };
-        using (var response = await client.SendAsync(request))
+        try
         {
-            
-            var body = await response.Content.ReadAsStringAsync();
-            var _response = (JObject)JsonConvert.DeserializeObject(body);
-
-            // The checkout opens in the browser, so completion is found by polling, not by a
-            // callback.
-            await Browser.Default.OpenAsync(new Uri(_response["mobileWebCheckoutUrl"].ToString()), BrowserLaunchMode.SystemPreferred);
-            processing = true;
-            // Polls every 500 ms until the status type reads "Cash-In". There is no cap on
-            // attempts and no timeout.
-            while(processing)
+            using (var response = await client.SendAsync(request))
             {
-                var client1 = new HttpClient();
-                var request1 = new HttpRequestMessage
+            
+                var body = await response.Content.ReadAsStringAsync();
+                var _response = (JObject)JsonConvert.DeserializeObject(body);
+
+                // The checkout opens in the browser, so completion is found by polling, not by a
+                // callback.
+                await Browser.Default.OpenAsync(new Uri(_response["mobileWebCheckoutUrl"].ToString()), BrowserLaunchMode.SystemPreferred);
+                processing = true;
+                // Polls every 500 ms until the status type reads "Cash-In", and gives up after five
+                // minutes, as when the checkout was closed without paying.
+                var deadline = DateTime.Now.AddMinutes(5);
+                while(processing)
                 {
-                    Method = HttpMethod.Post,
-                    RequestUri = new Uri(ApiAddress.Of("https://remit.api.example/get-status/" + _response["referenceNo"].ToString())),
-                    Headers =
+                    if (DateTime.Now > deadline)
+                        throw new TimeoutException("The GCash payment was not completed");
+                    using var client1 = new HttpClient();
+                    var request1 = new HttpRequestMessage
                     {
-                        { "Authorization", "Bearer YOUR_API_TOKEN" },
-                    },
-                };
-                using (var _res = await client1.SendAsync(request1))
-                {
-                    var statusBody = await _res.Content.ReadAsStringAsync();
-                    var _responseStatus = (JObject)JsonConvert.DeserializeObject(statusBody);
-                    if (_responseStatus["type"].ToString() == "Cash-In")
+                        Method = HttpMethod.Post,
+                        RequestUri = new Uri(ApiAddress.Of("https://remit.api.example/get-status/" + _response["referenceNo"].ToString())),
+                        Headers =
+                        {
+                            { "Authorization", "Bearer YOUR_API_TOKEN" },
+                        },
+                    };
+                    using (var _res = await client1.SendAsync(request1))
                     {
-                        processing = false;
-                        // The raw status JSON is saved as the receipt before the receipt page is
-                        // pushed.
-                        await SecureStorage.SetAsync("receiptData", statusBody);
-                        await Navigation.PushAsync(new Receipt());
-                        // The wait dialog is closed only after the receipt page has been pushed.
-                        await Navigation.PopModalAsync();
-                    }
-                    else
-                    {
-                        await Task.Delay(500);
+                        var statusBody = await _res.Content.ReadAsStringAsync();
+                        var _responseStatus = (JObject)JsonConvert.DeserializeObject(statusBody);
+                        if (_responseStatus["type"].ToString() == "Cash-In")
+                        {
+                            processing = false;
+                            // The raw status JSON is saved as the receipt before the receipt page is
+                            // pushed.
+                            await SecureStorage.SetAsync("receiptData", statusBody);
+                            await Navigation.PushAsync(new Receipt());
+                            // The wait dialog is closed only after the receipt page has been pushed.
+                            await Navigation.PopModalAsync();
+                        }
+                        else
+                        {
+                            await Task.Delay(500);
+                        }
                     }
                 }
+                Console.WriteLine(body);
             }
-            Console.WriteLine(body);
+        }
+        catch (Exception ex)
+        {
+            await DisplayAlert("Error", ex.Message, "Okay");
+            Amount.IsEnabled = true;
+            submit.IsEnabled = true;
+            await Navigation.PopModalAsync();
         }
     }
     private async Task ShakeFram(Frame entry)
@@ -118,12 +131,13 @@ public partial class GCash : ContentPage
         await entry.TranslateTo(originalX, 0, 50, Easing.CubicInOut);
     }
 
-    private void Amount_TextChanged(object sender, TextChangedEventArgs e)
+    private void Amount_TextChanged(object sender, EventArgs e)
     {
+        // Reformatting waits until the field is left, so digits typed after the first are kept.
         // Commas are stripped before parsing. Setting Text fires this handler again, but "F2"
         // output parses back to the same text, so it settles. Example: "1,250.5" becomes
         // "1250.50".
-        if (Amount.Text != null && decimal.TryParse(Amount.Text.Replace(",", ""), out decimal value))
+        if (!Amount.IsFocused && Amount.Text != null && decimal.TryParse(Amount.Text.Replace(",", ""), out decimal value))
         {
             Amount.Text = value.ToString("F2");
         }

@@ -22,13 +22,13 @@ public partial class MainMenu : ContentPage
         logout.GestureRecognizers.Add(new TapGestureRecognizer() { Command = new Command(() => logout.Opacity = 1)});
     }
     /// <summary>
-    /// async void: exceptions from the request, status check or parse are not observed by any
-    /// caller.
+    /// async void: no caller observes it, so a failed request, status check or parse is shown
+    /// here as an error.
     /// </summary>
     private async void RefreshData()
     {
         walletBalance.Text = "...";
-        HttpClient client = new HttpClient();
+        using HttpClient client = new HttpClient();
         HttpRequestMessage request = new HttpRequestMessage
         {
             Method = HttpMethod.Post,
@@ -40,15 +40,22 @@ public partial class MainMenu : ContentPage
             })
         };
 
-        using (HttpResponseMessage response = await client.SendAsync(request))
+        try
         {
-            response.EnsureSuccessStatusCode();
-            string result = await response.Content.ReadAsStringAsync();
-            walletData = JsonConvert.DeserializeObject<dynamic>(result);
-            // Server balance is shown with "F2" (no group separators), while the stored balance
-            // uses "N2"; 1234.5 shows as "1234.50" here and "1,234.50" on appearing.
-            walletBalance.Text =decimal.Parse( (walletData["wallet"]).ToString()).ToString("F2");
-            IsRefreshing = false;
+            using (HttpResponseMessage response = await client.SendAsync(request))
+            {
+                response.EnsureSuccessStatusCode();
+                string result = await response.Content.ReadAsStringAsync();
+                walletData = JsonConvert.DeserializeObject<dynamic>(result);
+                // Server balance is shown with "F2" (no group separators), while the stored balance
+                // uses "N2"; 1234.5 shows as "1234.50" here and "1,234.50" on appearing.
+                walletBalance.Text =decimal.Parse( (walletData["wallet"]).ToString()).ToString("F2");
+                IsRefreshing = false;
+            }
+        }
+        catch (Exception ex)
+        {
+            await DisplayAlert("Error", ex.Message, "Okay");
         }
     }
     #endregion

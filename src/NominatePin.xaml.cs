@@ -157,7 +157,7 @@ public partial class NominatePin : ContentPage
 
 
 
-                HttpClient httpClient = new HttpClient();
+                using HttpClient httpClient = new HttpClient();
 
                 var request = new HttpRequestMessage
                 {
@@ -179,24 +179,37 @@ public partial class NominatePin : ContentPage
                         })
                 };
 
-                using var response1 = await httpClient.SendAsync(request);
-                // Only 406 and 200 are handled. For any other status the wait dialog stays open
-                // and no page is pushed.
-                if (response1.StatusCode == System.Net.HttpStatusCode.NotAcceptable)
+                try
                 {
-                    await DisplayAlert("Register", "Mobile Number Already Exist, Please try again", "Okay");
-                    await Navigation.PopModalAsync();
-                    await Navigation.PushAsync(new Register());
+                    using var response1 = await httpClient.SendAsync(request);
+                    // 406 and 200 each go to their page; any other status closes the wait dialog and
+                    // stays here.
+                    if (response1.StatusCode == System.Net.HttpStatusCode.NotAcceptable)
+                    {
+                        await DisplayAlert("Register", "Mobile Number Already Exist, Please try again", "Okay");
+                        await Navigation.PopModalAsync();
+                        await Navigation.PushAsync(new Register());
 
+                    }
+                    else if (response1.StatusCode == System.Net.HttpStatusCode.OK)
+                    {
+                        await DisplayAlert("Register", "Registration Complete", "Okay");
+                        await Navigation.PopModalAsync();
+                        await Navigation.PushAsync(new SignIn());
+
+
+
+                    }
+                    else
+                    {
+                        await DisplayAlert("Register", "Registration Failed, Please try again", "Okay");
+                        await Navigation.PopModalAsync();
+                    }
                 }
-                else if (response1.StatusCode == System.Net.HttpStatusCode.OK)
+                catch (Exception ex)
                 {
-                    await DisplayAlert("Register", "Registration Complete", "Okay");
+                    await DisplayAlert("Error", ex.Message, "Okay");
                     await Navigation.PopModalAsync();
-                    await Navigation.PushAsync(new SignIn());
-
-
-
                 }
             }
 

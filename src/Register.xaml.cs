@@ -26,7 +26,7 @@ public partial class Register : ContentPage
 
         await Navigation.PushModalAsync(new WaitDialog());
 
-        var httpClient = new HttpClient();
+        using var httpClient = new HttpClient();
         var request = new HttpRequestMessage
         {
             Method = HttpMethod.Post,
@@ -40,31 +40,39 @@ public partial class Register : ContentPage
             { "emailAddress", emailAddress.Text },
         })
         };
-        using (var response = await httpClient.SendAsync(request))
+        try
         {
-            if(response.StatusCode == HttpStatusCode.Conflict)
+            using (var response = await httpClient.SendAsync(request))
             {
-                await DisplayAlert("Register", "Email Already Exist", "Okay");
+                if(response.StatusCode == HttpStatusCode.Conflict)
+                {
+                    await DisplayAlert("Register", "Email Already Exist", "Okay");
+                    verifyAccount.IsEnabled = true;
+                    // Pops the wait dialog here and returns, so the shared pop below does not run a
+                    // second time for a duplicate address.
+                    await Navigation.PopModalAsync();
+                    return;
+                }
+                if (response.StatusCode == HttpStatusCode.OK)
+                {
+                    var body = await response.Content.ReadAsStringAsync();
+                    JObject json = (JObject)JsonConvert.DeserializeObject(body)!;
+                    var keyPair = new Pair<string, string>(emailAddress.Text, json["secretKey"]!.ToString());
+                    // Stores email and secret together as one JSON pair under "otpKey".
+                    await SecureStorage.SetAsync("otpKey", JsonConvert.SerializeObject(keyPair));
+
+                    await Navigation.PushAsync(new VerifyOTP());
+                }
+                // Runs for OK and for every status other than 409, turning the button back on and
+                // closing the wait dialog; on OK the verification page was pushed first.
                 verifyAccount.IsEnabled = true;
-                // Pops the wait dialog here and returns, so the shared pop below does not run a
-                // second time for a duplicate address.
                 await Navigation.PopModalAsync();
-                return;
             }
-            if (response.StatusCode == HttpStatusCode.OK)
-            {
-                var body = await response.Content.ReadAsStringAsync();
-                JObject json = (JObject)JsonConvert.DeserializeObject(body)!;
-                var keyPair = new Pair<string, string>(emailAddress.Text, json["secretKey"]!.ToString());
-                // Stores email and secret together as one JSON pair under "otpKey".
-                await SecureStorage.SetAsync("otpKey", JsonConvert.SerializeObject(keyPair));
-
-                verifyAccount.IsEnabled = true;
-
-                await Navigation.PushAsync(new VerifyOTP());
-            }
-            // Runs for OK and for every status other than 409, closing the wait dialog; on OK the
-            // verification page was pushed first.
+        }
+        catch (Exception ex)
+        {
+            await DisplayAlert("Error", ex.Message, "Okay");
+            verifyAccount.IsEnabled = true;
             await Navigation.PopModalAsync();
         }
     }

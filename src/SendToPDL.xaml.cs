@@ -15,16 +15,16 @@ public partial class SendToPDL : ContentPage
 
 	}
 	/// <summary>
-	/// Fire-and-forget refresh: the label shows "..." until the server reply replaces it, and an
-	/// exception here is not caught by any caller. Needs walletData already loaded, since its
-	/// accountUuid is sent.
+	/// Fire-and-forget refresh: the label shows "..." until the server reply replaces it, and a
+	/// failure is shown here as an error, since no caller observes it. Needs walletData already
+	/// loaded, since its accountUuid is sent.
 	/// </summary>
 	private async void RefreshData()
 	{
 
         walletBalance.Text = "...";
 
-        var client = new HttpClient();
+        using var client = new HttpClient();
         var request = new HttpRequestMessage
         {
             Method = HttpMethod.Post,
@@ -38,15 +38,22 @@ public partial class SendToPDL : ContentPage
             { "accountUuid", walletData["accountUuid"].ToString()}
         })
         };
-        using (var response = await client.SendAsync(request))
+        try
         {
-            response.EnsureSuccessStatusCode();
-            var body = await response.Content.ReadAsStringAsync();
-            walletData = (JObject)JsonConvert.DeserializeObject(body);
-            // The stored walletData is replaced by the server reply, so later balance checks
-            // compare against the refreshed value.
-            walletBalance.Text = decimal.Parse(walletData["wallet"].ToString()).ToString("F2");
-            IsRefreshing = false;
+            using (var response = await client.SendAsync(request))
+            {
+                response.EnsureSuccessStatusCode();
+                var body = await response.Content.ReadAsStringAsync();
+                walletData = (JObject)JsonConvert.DeserializeObject(body);
+                // The stored walletData is replaced by the server reply, so later balance checks
+                // compare against the refreshed value.
+                walletBalance.Text = decimal.Parse(walletData["wallet"].ToString()).ToString("F2");
+                IsRefreshing = false;
+            }
+        }
+        catch (Exception ex)
+        {
+            await DisplayAlert("Error", ex.Message, "Okay");
         }
     }
     protected override async void OnAppearing()
@@ -67,7 +74,7 @@ public partial class SendToPDL : ContentPage
             await ShakeFram(pdlFrame);
             return;
         }
-        if (string.IsNullOrEmpty(Amount.Text) || decimal.Parse(Amount.Text) <= 0)
+        if (string.IsNullOrEmpty(Amount.Text) || !decimal.TryParse(Amount.Text, out decimal amount) || amount <= 0)
         {
             await ShakeFram(amountFrame);
             return;
@@ -90,7 +97,7 @@ public partial class SendToPDL : ContentPage
 
         try
         {
-            var client = new HttpClient();
+            using var client = new HttpClient();
             var request = new HttpRequestMessage
             {
                 Method = HttpMethod.Post,
@@ -109,8 +116,8 @@ public partial class SendToPDL : ContentPage
             using (var _response = await client.SendAsync(request))
             {
                 var _body = await _response.Content.ReadAsStringAsync();
-                // Only 404 is treated as an unknown recipient. Any other status falls through, and
-                // its body is stored as the new wallet.
+                // Only 404 is treated as an unknown recipient. Any other failure status is shown as
+                // an error below; only a success body is stored as the new wallet.
                 if (_response.StatusCode == HttpStatusCode.NotFound)
                 {
                     await DisplayAlert("Error", "PDL Number Not Found", "Okay");
@@ -119,6 +126,7 @@ public partial class SendToPDL : ContentPage
                     await Navigation.PopModalAsync();
                     return;
                 }
+                _response.EnsureSuccessStatusCode();
                 // The reply body becomes the cached wallet that the next OnAppearing reads.
                 await SecureStorage.SetAsync("walletData", _body);
 
@@ -157,13 +165,14 @@ public partial class SendToPDL : ContentPage
         await entry.TranslateTo(originalX, 0, 50, Easing.CubicInOut);
     }
 
-    private async void Amount_TextChanged(object sender, TextChangedEventArgs e)
+    private async void Amount_TextChanged(object sender, EventArgs e)
     {
         if (Amount.Text != null)
         {
-            // Reformatting sets Text again, which raises this handler once more; the second pass
+            // Reformatting waits until the field is left, so digits typed after the first are
+            // kept. It sets Text again, which raises this handler once more; the second pass
             // parses "12.50" into the same value, which ends the loop.
-            if (decimal.TryParse(Amount.Text.Replace(",", ""), out decimal result1))
+            if (!Amount.IsFocused && decimal.TryParse(Amount.Text.Replace(",", ""), out decimal result1))
             {
                 Amount.Text = result1.ToString("F2");
             }

@@ -57,7 +57,7 @@ public partial class SignIn : ContentPage
                 try
                 {
                     // A new client is made on every tap.
-                    HttpClient client = new HttpClient();
+                    using HttpClient client = new HttpClient();
 
                     var request = new HttpRequestMessage
                     {

@@ -41,7 +41,7 @@ public partial class VerifyOTP : ContentPage
         // The secret key from storage and the typed code are posted together; otpData is null if
         // the page returned early.
         var content = new { secretKey = otpData["secretKey"], otpNumber = otp.Text };
-        HttpClient client = new HttpClient();
+        using HttpClient client = new HttpClient();
 
         
         HttpRequestMessage request = new HttpRequestMessage
@@ -57,17 +57,24 @@ public partial class VerifyOTP : ContentPage
 
         };
 
-        using var response = await client.SendAsync(request);
-
-
-        // Only a 200 response counts as a valid code; any other status reports an invalid OTP.
-        if (response.StatusCode == HttpStatusCode.OK)
+        try
         {
-            await Navigation.PushAsync(new CompleteRegistration());
+            using var response = await client.SendAsync(request);
+
+
+            // Only a 200 response counts as a valid code; any other status reports an invalid OTP.
+            if (response.StatusCode == HttpStatusCode.OK)
+            {
+                await Navigation.PushAsync(new CompleteRegistration());
+            }
+            else
+            {
+                await DisplayAlert("Verify OTP", "Invalid OTP", "Okay");
+            }
         }
-        else
+        catch (Exception ex)
         {
-            await DisplayAlert("Verify OTP", "Invalid OTP", "Okay");
+            await DisplayAlert("Error", ex.Message, "Okay");
         }
        
      

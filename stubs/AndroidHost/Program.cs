@@ -279,7 +279,12 @@ class Screen
 			return $"no entry {name} on this page\n";
 		if (!entry.IsEnabled)
 			return $"{name} is disabled\n";
-		entry.Text = text;
+		// A finger taps the field, types the text one key at a time at its end, and leaves the field.
+		((IView)entry).IsFocused = true;
+		entry.Text = "";
+		foreach (var key in text)
+			entry.Text += key;
+		((IView)entry).IsFocused = false;
 		return "";
 	}
 }

@@ -70,10 +70,10 @@ sealed class Phone : IDisposable
 	/// <summary>Gives a command without waiting for the app to settle.</summary>
 	public void Send(string command) => process.StandardInput.WriteLine(command);
 
-	public string Settle() => Screen = Wait();
+	public string Settle(int seconds = 60) => Screen = Wait(seconds);
 
 	/// <summary>Waits until the app has printed the text, with no further command.</summary>
-	public string WaitFor(string text)
+	public string WaitFor(string text, int seconds = 60)
 	{
 		var watch = Stopwatch.StartNew();
 		while (true)
@@ -81,15 +81,15 @@ sealed class Phone : IDisposable
 			lock (output)
 				if (output.ToString(read, output.Length - read).Contains(text))
 					return output.ToString(read, output.Length - read);
-			if (watch.Elapsed > TimeSpan.FromSeconds(60) || process.HasExited)
+			if (watch.Elapsed > TimeSpan.FromSeconds(seconds) || process.HasExited)
 				throw new TimeoutException($"no \"{text}\" in:\n{output}");
 			Thread.Sleep(20);
 		}
 	}
 
-	string Wait()
+	string Wait(int seconds = 60)
 	{
-		WaitFor("\n> ");
+		WaitFor("\n> ", seconds);
 		lock (output)
 		{
 			var shown = output.ToString(read, output.Length - read);

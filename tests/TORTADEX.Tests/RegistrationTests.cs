@@ -33,7 +33,16 @@ public class RegistrationTests
 		Assert.Equal("Register", phone.Page);
 
 		var email = WalletService.NewEmail();
-		phone.Do($"type emailAddress {email}", "tap verifyAccount");
+		phone.Do($"type emailAddress {email}");
+		using (WalletService.Failing("/api/mobile/register", 500))
+			phone.Do("tap verifyAccount");
+		Assert.Contains("button verifyAccount: Submit\n", phone.Screen);
+		using (WalletService.Failing("/api/mobile/register"))
+			phone.Do("tap verifyAccount");
+		Assert.Contains("alert Error", phone.Screen);
+		Assert.Contains("button verifyAccount: Submit\n", phone.Screen);
+
+		phone.Do("tap verifyAccount");
 		Assert.Equal("VerifyOTP", phone.Page);
 		Assert.Contains($"label email: We sent an email to {email}", phone.Screen);
 	}
@@ -48,6 +57,11 @@ public class RegistrationTests
 
 		phone.Do($"type otp {(int.Parse(otp) + 1) % 1000000:D6}", "tap verifyAccount");
 		Assert.Contains("alert Verify OTP: Invalid OTP", phone.Screen);
+		Assert.Equal("VerifyOTP", phone.Page);
+
+		using (WalletService.Failing("/api/otp/verify"))
+			phone.Do($"type otp {otp}", "tap verifyAccount");
+		Assert.Contains("alert Error", phone.Screen);
 		Assert.Equal("VerifyOTP", phone.Page);
 
 		phone.Do($"type otp {otp}", "tap verifyAccount");
@@ -90,7 +104,16 @@ public class RegistrationTests
 
 			phone.Keypad("123456");
 			Assert.Contains("label lbl: Verify PIN", phone.Screen);
-			phone.Keypad("123456");
+			using (WalletService.Failing("/api/mobile/complete-registration", 500))
+				phone.Keypad("123456");
+			Assert.Contains("alert Register: Registration Failed", phone.Screen);
+			Assert.Equal("NominatePin", phone.Page);
+			using (WalletService.Failing("/api/mobile/complete-registration"))
+				phone.Do("tap Delete", "tap Six");
+			Assert.Contains("alert Error", phone.Screen);
+			Assert.Equal("NominatePin", phone.Page);
+
+			phone.Do("tap Delete", "tap Six");
 			Assert.Contains("alert Register: Registration Complete", phone.Screen);
 			Assert.Equal("SignIn", phone.Page);
 		}
@@ -132,6 +155,12 @@ public class RegistrationTests
 
 		phone.Keypad("246801");
 		Assert.Contains("alert Error: Invalid PIN", phone.Screen);
+		Assert.Contains("label pin6: ○", phone.Screen);
+		Assert.Equal("EnterPin", phone.Page);
+
+		using (WalletService.Failing("/api/mobile/sign-in"))
+			phone.Keypad("246802");
+		Assert.Contains("alert Error", phone.Screen);
 		Assert.Contains("label pin6: ○", phone.Screen);
 		Assert.Equal("EnterPin", phone.Page);
 

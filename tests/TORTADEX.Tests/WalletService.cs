@@ -1,3 +1,4 @@
+using Microsoft.AspNetCore.Builder;
 using System.Text.RegularExpressions;
 
 // The tests share one stand-in and count what it writes, so they run one at a time.
@@ -13,10 +14,33 @@ static class WalletService
 	static readonly Lazy<string> address = new(() =>
 	{
 		var app = WalletApi.Create(["--urls", "http://127.0.0.1:0"], console);
+		app.Use(async (context, next) =>
+		{
+			if (failing is not { } fail || !context.Request.Path.StartsWithSegments(fail.Path))
+				await next();
+			else if (fail.Status == 0)
+				context.Abort();
+			else
+				context.Response.StatusCode = fail.Status;
+		});
 		app.StartAsync().GetAwaiter().GetResult();
 		return app.Urls.First();
 	});
 	static readonly HttpClient http = new();
+	static (string Path, int Status)? failing;
+
+	/// <summary>Until disposed, the service fails the calls to this path: with this status, or with 0 by dropping
+	/// the connection, as when the phone has lost its network.</summary>
+	public static IDisposable Failing(string path, int status = 0)
+	{
+		failing = (path, status);
+		return new Restored();
+	}
+
+	sealed class Restored : IDisposable
+	{
+		public void Dispose() => failing = null;
+	}
 
 	public static string Address => address.Value;
 

@@ -14,6 +14,11 @@ public class WalletTests
 		Assert.Equal("EnterPin", phone.Page);
 		Assert.DoesNotContain("walletData", File.ReadAllText(phone.Storage));
 		Assert.Contains("accountNo", File.ReadAllText(phone.Storage));
+
+		using (WalletService.Failing("/api/mobile/get-wallet"))
+			phone.Keypad("123456");
+		Assert.Contains("alert Error", phone.Screen);
+		Assert.Equal("MainMenu", phone.Page);
 	}
 
 	[Fact]
@@ -26,6 +31,18 @@ public class WalletTests
 
 		phone.Do("type Amount 500");
 		Assert.Contains("entry Amount: 500.00", phone.Screen);
+		using (WalletService.Failing("/cash-in", 500))
+			phone.Do("tap submit");
+		Assert.Contains("alert Error", phone.Screen);
+		Assert.Contains("button submit: Submit\n", phone.Screen);
+
+		// A checkout left unpaid: after five minutes the page stops waiting and can submit again.
+		phone.Send("tap submit");
+		phone.WaitFor("browser opens");
+		phone.Settle(400);
+		Assert.Contains("alert Error", phone.Screen);
+		Assert.Contains("button submit: Submit\n", phone.Screen);
+
 		phone.Send("tap submit");
 		var checkout = Regex.Match(phone.WaitFor("browser opens"), "browser opens (\\S+)").Groups[1].Value;
 		Thread.Sleep(1000);
@@ -45,7 +62,14 @@ public class WalletTests
 	public void SendToPDL_refuses_more_than_the_balance_and_unknown_PDL_numbers()
 	{
 		using var phone = Phone.SignedIn(WalletService.Account(cashIns: [500]));
-		phone.Do("tap sendtopdl", "type pdlNumber pdl-0009", "type Amount 500.01", "tap submit");
+		using (WalletService.Failing("/api/mobile/get-wallet"))
+			phone.Do("tap sendtopdl");
+		Assert.Contains("alert Error", phone.Screen);
+		Assert.Equal("SendToPDL", phone.Page);
+
+		phone.Do("type pdlNumber pdl-0009", "type Amount .", "tap submit");
+		Assert.Equal("SendToPDL", phone.Page);
+		phone.Do("type Amount 500.01", "tap submit");
 		Assert.Contains("alert Insufficient Balance", phone.Screen);
 		Assert.Equal("SendToPDL", phone.Page);
 
@@ -53,7 +77,13 @@ public class WalletTests
 		Assert.Contains("alert Error: PDL Number Not Found", phone.Screen);
 		Assert.Equal("SendToPDL", phone.Page);
 
-		phone.Do("type pdlNumber pdl-0002", "tap submit");
+		phone.Do("type pdlNumber pdl-0002");
+		using (WalletService.Failing("/padala", 500))
+			phone.Do("tap submit");
+		Assert.Contains("alert Error", phone.Screen);
+		Assert.Equal("SendToPDL", phone.Page);
+
+		phone.Do("tap submit");
 		Assert.Equal("ReceiptPadala", phone.Page);
 		Assert.Contains("label totalAmount: P 120.50", phone.Screen);
 		Assert.Contains("label referenceNo: PDL-0002", phone.Screen);
@@ -73,5 +103,11 @@ public class WalletTests
 		Assert.Equal(["P 34.50", "P 1,234.50"], rows.Select(row => row[1]));
 		Assert.Equal(["Cash-In", "Cash-In"], rows.Select(row => row[2]));
 		Assert.All(rows, row => Assert.Matches(@"^\w{3} \d{2}, \d{4} \d{2}:\d{2} [AP]M$", row[0]));
+
+		using var failing = Phone.SignedIn(WalletService.Account(cashIns: [75]));
+		using (WalletService.Failing("/api/sp/account_activities", 500))
+			failing.Do("tap activities");
+		Assert.Contains("alert Error", failing.Screen);
+		Assert.Equal("Activities", failing.Page);
 	}
 }
