@@ -79,8 +79,8 @@ public partial class GCash : ContentPage
                 {
                     if (DateTime.Now > deadline)
                         throw new TimeoutException("The GCash payment was not completed");
-                    using var client1 = new HttpClient();
-                    var request1 = new HttpRequestMessage
+                    using var statusClient = new HttpClient();
+                    var statusRequest = new HttpRequestMessage
                     {
                         Method = HttpMethod.Post,
                         RequestUri = new Uri(ApiAddress.Of("https://remit.api.example/get-status/" + _response["referenceNo"].ToString())),
@@ -89,11 +89,11 @@ public partial class GCash : ContentPage
                             { "Authorization", "Bearer YOUR_API_TOKEN" },
                         },
                     };
-                    using (var _res = await client1.SendAsync(request1))
+                    using (var statusResponse = await statusClient.SendAsync(statusRequest))
                     {
-                        var statusBody = await _res.Content.ReadAsStringAsync();
-                        var _responseStatus = (JObject)JsonConvert.DeserializeObject(statusBody);
-                        if (_responseStatus["type"].ToString() == "Cash-In")
+                        var statusBody = await statusResponse.Content.ReadAsStringAsync();
+                        var status = (JObject)JsonConvert.DeserializeObject(statusBody);
+                        if (status["type"].ToString() == "Cash-In")
                         {
                             processing = false;
                             // The raw status JSON is saved as the receipt before the receipt page is

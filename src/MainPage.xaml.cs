@@ -21,9 +21,9 @@ public partial class MainPage : ContentPage
         base.OnAppearing();
         // A stored account number means the user already registered, so sign-in is skipped and PIN
         // entry opens instead.
-        string username = await SecureStorage.GetAsync("accountNo") ?? null;
+        string accountNo = await SecureStorage.GetAsync("accountNo") ?? null;
 
-        if (username != null)
+        if (accountNo != null)
         {
             // The wait dialog is shown modally, so it must be popped before the next page is
             // pushed onto the regular stack.

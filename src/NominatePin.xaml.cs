@@ -138,13 +138,13 @@ public partial class NominatePin : ContentPage
 
                 // The stored sign-up JSON must hold email, accountName and accountNumber. Their
                 // ToString calls below fail if email or accountName is missing.
-                JObject response = (JObject)JsonConvert.DeserializeObject(json);
+                JObject registrationData = (JObject)JsonConvert.DeserializeObject(json);
 
-                var emailAddress = response["email"];
-                var accountName = response["accountName"];
+                var emailAddress = registrationData["email"];
+                var accountName = registrationData["accountName"];
                 // Puts "63" in front of the stored account number, so "9171234567" becomes
                 // "639171234567". If the number is absent, the result is just "63".
-                var accountNumber = "63" + response["accountNumber"]?.ToString();
+                var accountNumber = "63" + registrationData["accountNumber"]?.ToString();
 
                 var credentials = new
                 {
@@ -181,17 +181,17 @@ public partial class NominatePin : ContentPage
 
                 try
                 {
-                    using var response1 = await httpClient.SendAsync(request);
+                    using var response = await httpClient.SendAsync(request);
                     // 406 and 200 each go to their page; any other status closes the wait dialog and
                     // stays here.
-                    if (response1.StatusCode == System.Net.HttpStatusCode.NotAcceptable)
+                    if (response.StatusCode == System.Net.HttpStatusCode.NotAcceptable)
                     {
                         await DisplayAlert("Register", "Mobile Number Already Exist, Please try again", "Okay");
                         await Navigation.PopModalAsync();
                         await Navigation.PushAsync(new Register());
 
                     }
-                    else if (response1.StatusCode == System.Net.HttpStatusCode.OK)
+                    else if (response.StatusCode == System.Net.HttpStatusCode.OK)
                     {
                         await DisplayAlert("Register", "Registration Complete", "Okay");
                         await Navigation.PopModalAsync();

@@ -172,9 +172,9 @@ public partial class SendToPDL : ContentPage
             // Reformatting waits until the field is left, so digits typed after the first are
             // kept. It sets Text again, which raises this handler once more; the second pass
             // parses "12.50" into the same value, which ends the loop.
-            if (!Amount.IsFocused && decimal.TryParse(Amount.Text.Replace(",", ""), out decimal result1))
+            if (!Amount.IsFocused && decimal.TryParse(Amount.Text.Replace(",", ""), out decimal value))
             {
-                Amount.Text = result1.ToString("F2");
+                Amount.Text = value.ToString("F2");
             }
 
             if (decimal.TryParse(Amount.Text, out decimal entered) && entered > decimal.Parse(walletData["wallet"].ToString()))
