@@ -33,7 +33,7 @@ public partial class EnterPin : ContentPage
 		}
 		else
 		{
-			Mobile.Text = "+" + acc.ToString();
+			Mobile.Text = "+" + acc;
 			AccountNumber = acc;
 		}
     }
@@ -83,7 +83,7 @@ public partial class EnterPin : ContentPage
 		{
             // Blocks further keypad input and shows progress while the request runs; every branch
             // below pops it, so a new exit path must also call PopModalAsync.
-            await Navigation.PushModalAsync(new TORTADEX.WaitDialog());
+            await Navigation.PushModalAsync(new WaitDialog());
 
             using HttpClient httpClient = new HttpClient();
 
@@ -117,7 +117,7 @@ public partial class EnterPin : ContentPage
 
 						await Navigation.PopModalAsync();
 
-						await Navigation.PushAsync(new TORTADEX.MainMenu());
+						await Navigation.PushAsync(new MainMenu());
                     }
 					else
 					{

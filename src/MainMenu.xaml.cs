@@ -33,10 +33,10 @@ public partial class MainMenu : ContentPage
         {
             Method = HttpMethod.Post,
             RequestUri = new Uri(ApiAddress.Of("https://wallet-api.example/api/mobile/get-wallet")),
-            Headers = { { "Authorization", $"Bearer YOUR_API_TOKEN" } },
+            Headers = { { "Authorization", "Bearer YOUR_API_TOKEN" } },
             Content = new FormUrlEncodedContent(new Dictionary<string, string>
             {
-                { "accountUuid", ((walletData["accountUuid"]).ToString()) }
+                { "accountUuid", walletData["accountUuid"].ToString() }
             })
         };
 
@@ -49,7 +49,7 @@ public partial class MainMenu : ContentPage
                 walletData = JsonConvert.DeserializeObject<dynamic>(result);
                 // Server balance is shown with "F2" (no group separators), while the stored balance
                 // uses "N2"; 1234.5 shows as "1234.50" here and "1,234.50" on appearing.
-                walletBalance.Text =decimal.Parse( (walletData["wallet"]).ToString()).ToString("F2");
+                walletBalance.Text = decimal.Parse(walletData["wallet"].ToString()).ToString("F2");
                 IsRefreshing = false;
             }
         }
@@ -68,7 +68,7 @@ public partial class MainMenu : ContentPage
         // RefreshData then overwrites walletData.
         string walletJson = await SecureStorage.GetAsync("walletData");
         walletData = JsonConvert.DeserializeObject<dynamic>(walletJson);
-        walletBalance.Text = decimal.Parse((walletData["wallet"]).ToString()).ToString("N2");
+        walletBalance.Text = decimal.Parse(walletData["wallet"].ToString()).ToString("N2");
         // Not awaited; the page finishes appearing while the fetch runs.
         RefreshData();
     }

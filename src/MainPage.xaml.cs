@@ -10,7 +10,7 @@ using Microsoft.Maui.Storage;
 
 public partial class MainPage : ContentPage
 {
-    private System.Threading.Timer _timer; // Using the type 'Timer'
+    private System.Threading.Timer _timer;
     public MainPage()
     {
         InitializeComponent();
@@ -21,7 +21,7 @@ public partial class MainPage : ContentPage
         base.OnAppearing();
         // A stored account number means the user already registered, so sign-in is skipped and PIN
         // entry opens instead.
-        string accountNo = await SecureStorage.GetAsync("accountNo") ?? null;
+        string accountNo = await SecureStorage.GetAsync("accountNo");
 
         if (accountNo != null)
         {
